@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    static class SupportFiles
+    {
+        // MainForm reads Support/ beside the process's executable, which under `dotnet test` is the
+        // test host's folder, not this output folder; the build's Support/ is copied there first.
+        public static void BesideHost() {
+            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Support");
+            string target = Path.Combine(Application.StartupPath, "Support");
+            Directory.CreateDirectory(target);
+            foreach (string file in Directory.GetFiles(source)) {
+                File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
+            }
+        }
+    }
+}
