@@ -113,6 +113,9 @@ namespace DataAnalysis
                 col.AllowDBNull = true;
  
                 ((DataTable)mChargerCycleSummaryListDataGridView.DataSource).Columns.Add(col);
+                // Under Mono the grid makes no column for one added to the table it is bound to.
+                if (!mChargerCycleSummaryListDataGridView.Columns.Contains(briefName))
+                    mChargerCycleSummaryListDataGridView.Columns.Add(new DataGridViewTextBoxColumn { Name = briefName, DataPropertyName = briefName, HeaderText = briefName, ValueType = col.DataType });
 
                 if (sDataRecordMetaData.GetFieldDefWithBriefName(briefName) != null)
                 {
@@ -161,8 +164,8 @@ namespace DataAnalysis
             // Columns[queryCol] must line up with tableRow[queryCol].
             Columns = ((DataTable)mChargerCycleSummaryListDataGridView.DataSource).Columns;
             
-            mChargerCycleSummaryListDataGridView.Columns["CycleID"].Frozen = true;
-            mChargerCycleSummaryListDataGridView.Columns["CycleID"].Resizable = DataGridViewTriState.False;
+            mChargerCycleSummaryListDataGridView.Columns["CycleId"].Frozen = true;
+            mChargerCycleSummaryListDataGridView.Columns["CycleId"].Resizable = DataGridViewTriState.False;
 
             CIdColIdx = mChargerCycleSummaryListDataGridView.Columns["CId"].Index;
             // These indexes are grid positions, and they are used as table positions while rows

@@ -296,6 +296,10 @@ namespace DataAnalysis
                 DataColumn nameColumn = new DataColumn(attribute.name, attribute.type);
                 nameColumn.AllowDBNull = true;
                 chargerQuery.Columns.Add(nameColumn);
+                // Under Mono the grid makes no column for one added to the table it is bound to.
+                if (!ChargerSummaryDataGridView.Columns.Contains(attribute.name)) {
+                    ChargerSummaryDataGridView.Columns.Add(new DataGridViewTextBoxColumn { Name = attribute.name, DataPropertyName = attribute.name, HeaderText = attribute.name, ValueType = attribute.type });
+                }
 
                 ChargerSummaryDataGridView.Columns[attribute.name].HeaderText = attribute.headerText;
                 ChargerSummaryDataGridView.Columns[attribute.name].AutoSizeMode = attribute.autoSizeMode;
@@ -1130,7 +1134,7 @@ namespace DataAnalysis
 
         private void chargerSummaryButton_Click(object sender, EventArgs e) {
             if (ChargerSummaryDataGridView.SelectedRows.Count > 0) {
-                displayChargerSummary(ChargerSummaryDataGridView.SelectedRows[0].Cells["serialNum"].FormattedValue.ToString());
+                displayChargerSummary(ChargerSummaryDataGridView.SelectedRows[0].Cells["SerialNum"].FormattedValue.ToString());
             }
         }
 
@@ -1276,7 +1280,7 @@ namespace DataAnalysis
                 List<DataGridViewRow> rows = new List<DataGridViewRow>();
                 foreach (DataGridViewRow row in ChargerSummaryDataGridView.SelectedRows) {
                     rows.Add(row);
-                    string serialNum = row.Cells["serialNum"].FormattedValue.ToString();
+                    string serialNum = row.Cells["SerialNum"].FormattedValue.ToString();
                     warnings += serialNum + "\n";
                     serialNums.Add(serialNum);
                 }
@@ -1523,7 +1527,7 @@ namespace DataAnalysis
 
         private void ChargeCyclesButton_Click(object sender, EventArgs e) {
             if (ChargerSummaryDataGridView.SelectedRows.Count > 0) {
-                string serialNum = ChargerSummaryDataGridView.SelectedRows[0].Cells["serialNum"].FormattedValue.ToString();
+                string serialNum = ChargerSummaryDataGridView.SelectedRows[0].Cells["SerialNum"].FormattedValue.ToString();
                 displayChargeCycles(serialNum);
             }
         }
@@ -1584,7 +1588,7 @@ namespace DataAnalysis
                 nquery.CommandText =
                                   " SELECT AlarmIdCurve, FaultIdCurve, CycleId" +
                                   "  FROM ChargeCycleSummary" +
-                                  "  WHERE ChargerId = " + serialNumToCId[row.Cells["serialNum"].FormattedValue.ToString()] +
+                                  "  WHERE ChargerId = " + serialNumToCId[row.Cells["SerialNum"].FormattedValue.ToString()] +
                                   " ORDER BY CycleId DESC ";
 
                 if (limit != -1) {
