@@ -105,11 +105,11 @@ namespace Tests
 
         // A charger folder: <serial>/datlog/datlog.bin beside <serial>/NVS/NvsRead.bin, whose
         // lifetime amp-hours fail their CRC.
-        string ImportChargerFolder(string serialNum) {
+        string ImportChargerFolder(string serialNum, byte[] log = null) {
             string charger = Path.Combine(folder, "usb", serialNum);
             Directory.CreateDirectory(Path.Combine(charger, "datlog"));
             Directory.CreateDirectory(Path.Combine(charger, "NVS"));
-            File.WriteAllBytes(Path.Combine(charger, "datlog", "datlog.bin"), EventLogTests.ChargerLog());
+            File.WriteAllBytes(Path.Combine(charger, "datlog", "datlog.bin"), log ?? EventLogTests.ChargerLog());
             File.WriteAllBytes(Path.Combine(charger, "NVS", "NvsRead.bin"), NvsDecodingTests.MakeNvsRead(4));
             Drop(Path.Combine(folder, "usb"));
             return charger;
@@ -132,6 +132,13 @@ namespace Tests
             Get<CheckBox>(mainForm, "NewCheckBox").Checked = true;
             Assert.Equal(new[] { "SN12345678" }, ChargerGrid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["SerialNum"].FormattedValue));
             Get<CheckBox>(mainForm, "NewCheckBox").Checked = false;
+
+            // A record that does not decode is logged, and the rest is imported.
+            ImportChargerFolder("SNFOLDER06", EventLogTests.Log(new[] { EventLogTests.Record(99, 5), EventLogTests.CycleSummary(10, 1, 0) }));
+            string errorLog = Path.Combine(folder, "data", "Logging", DateTime.Today.ToString("ddMMyyyy") + ".txt");
+            PumpUntil(() => File.Exists(errorLog) && !Application.OpenForms.Cast<Form>().Any(f => f.Modal));
+            Assert.Contains("Record at byte 0: unknown record type 99", File.ReadAllText(errorLog));
+            Assert.NotNull(ChargerRow("SNFOLDER06"));
 
             // Only the newest cycle, which is still in progress and has no faults or alarms.
             TextBox cycleLimit = Get<TextBox>(mainForm, "cycleLimitTextBox");
@@ -221,6 +228,11 @@ namespace Tests
             Assert.Equal("1001,1,-2.5,26.5,26.25,25,1.5,Bulk,LessThan80,,40,230", String.Join(",", csv[2].Split(',').Take(12)));
             binForm.Close();
             Assert.False(binForm.IsDisposed);
+
+            // A dropped log is converted on a worker; its message box is answered from here.
+            File.Delete(Path.ChangeExtension(datlog, ".csv"));
+            Drop(datlog);
+            PumpUntil(() => File.Exists(Path.ChangeExtension(datlog, ".csv")) && !Application.OpenForms.Cast<Form>().Any(f => f.Modal));
         }
     }
 }
