@@ -16,8 +16,8 @@ namespace DataAnalysis
         public static void ShowSplashScreen() {
             splashScreen = new InitWarnDlg();
             splashScreen.Show();
-            // There is no message loop yet, so the window is painted now.
-            splashScreen.Refresh();
+            // The message loop starts only with the main form, so the window is drawn now.
+            Application.DoEvents();
         }
 
         public static void CloseForm() {

@@ -30,17 +30,17 @@ namespace DataAnalysis
             // 
             // progressLabel
             // 
-            this.progressLabel.Location = new System.Drawing.Point(12, 9);
+            this.progressLabel.Location = new System.Drawing.Point(12, 6);
             this.progressLabel.Name = "progressLabel";
             this.progressLabel.Size = new System.Drawing.Size(296, 20);
             this.progressLabel.Text = "Importing charger data...";
             // 
             // importProgressBar
             // 
-            this.importProgressBar.Location = new System.Drawing.Point(12, 32);
+            this.importProgressBar.Location = new System.Drawing.Point(12, 26);
             this.importProgressBar.Maximum = 100;
             this.importProgressBar.Name = "importProgressBar";
-            this.importProgressBar.Size = new System.Drawing.Size(296, 23);
+            this.importProgressBar.Size = new System.Drawing.Size(296, 18);
             // 
             // ProgressForm
             // 
