@@ -168,7 +168,7 @@ namespace EventLoggingDBLib
         StringBuilder bitNames = new StringBuilder();
         foreach (int bit in field.mBitFieldToBitFieldBriefName.Keys.OrderBy(bit => bit))
         {
-          if (bit >= 0 && bit < 64 && ((bits >> bit) & 1) != 0)
+          if (((bits >> bit) & 1) != 0)
           {
             bitNames.Append(field.mBitFieldToBitFieldBriefName[bit]).Append('|');
           }
