@@ -149,6 +149,15 @@ namespace Tests
             Call(mainForm, "textBox1_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
             Assert.Equal(-1, MainForm.limit);
             Assert.Equal("SNFOLDER01;1.2.4.3;7;Yes;Yes;;321", Cells("SNFOLDER01"));
+
+            // A rejected entry leaves the limit as it was, also for the next refresh.
+            foreach (string rejected in new[] { "abc", "-5" }) {
+                cycleLimit.Text = rejected;
+                Call(mainForm, "textBox1_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
+                Assert.Equal(-1, MainForm.limit);
+            }
+            Call(mainForm, "RefreshChargerTable");
+            Assert.Equal("SNFOLDER01;1.2.4.3;7;Yes;Yes;;321", Cells("SNFOLDER01"));
         }
 
         [Fact]

@@ -1565,6 +1565,7 @@ namespace DataAnalysis
                     MainForm.limit = -1;
                 } else if (!int.TryParse(cycleLimitTextBox.Text.Trim(), out MainForm.limit) || MainForm.limit < 0) {
                     MessageBox.Show("Cycle limit must be a valid number.", "Invalid Cycle Limites", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MainForm.limit = oldLimit;
                     return;
                 }
 
