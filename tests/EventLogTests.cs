@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using System.Xml;
 using Xunit;
 
 namespace Tests
@@ -52,11 +54,12 @@ namespace Tests
             return log.ToArray();
         }
 
-        // Two finished cycles and one in progress; about 70 KB, so it is parsed in chunks.
+        // Two finished cycles and one in progress; about 70 KB, so it is parsed in chunks. The first
+        // cycle derates for AC from 1500 on, and for temperature as well from 1550 on.
         public static byte[] ChargerLog() {
             List<byte[]> records = new List<byte[]> { Periodic(1000, 0, 0) };
             for (uint t = 1001; t < 2500; t++) {
-                records.Add(Periodic(t, 1, (byte)(t >= 1500 && t < 1600 ? 1 : 0)));
+                records.Add(Periodic(t, 1, (byte)(t < 1500 ? 0 : t < 1550 ? 1 : 5)));
                 if (t == 1200 || t == 1300) records.Add(Record(2, t, (byte)(t == 1200 ? 1 : 0), (ushort)1));
             }
             records.Add(CycleSummary(2500, 1, 0));
@@ -81,7 +84,7 @@ namespace Tests
 
         static List<string> Cycles(SQLiteConnection cnn) {
             List<string> cycles = new List<string>();
-            SQLiteCommand query = new SQLiteCommand("SELECT CycleId, ChargeCycleCount, TermStatus, TermReason, ChargeBeginTime, AlarmIdCurve, FaultIdCurve, StatusCumulative, LastAdded FROM ChargeCycleSummary ORDER BY CycleId", cnn);
+            SQLiteCommand query = new SQLiteCommand("SELECT CycleId, ChargeCycleCount, TermStatus, TermReason, ChargeBeginTime, AlarmIdCurve, FaultIdCurve, StatusCumulative, LastAdded, ACDerateElapsedTime, TempDerateElapsedTime FROM ChargeCycleSummary ORDER BY CycleId", cnn);
             using (SQLiteDataReader reader = query.ExecuteReader()) {
                 while (reader.Read()) {
                     cycles.Add(String.Join(";", Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetValue(i).ToString())));
@@ -102,9 +105,9 @@ namespace Tests
             eventLogDB.InsertCycleSummaryIntoDB();
 
             string[] expected = {
-                "1;1;Normal Finish;Algo Finish;1001;ALMFLT_eAlarmIdLowACVoltage:[1200,ALMFLT_eStarted][1300,ALMFLT_eStopped]|;;LT80|GT80|;True",
-                "2;2;Interrupted;ChargerOverTemp|;2502;;ALMFLT_eFaultIdChargerOverTemp:[3000,ALMFLT_eStarted][3100,ALMFLT_eStopped]|;LT80|GT80|;True",
-                "3;;In Progress;;3503;;;;True",
+                "1;1;Normal Finish;Algo Finish;1001;ALMFLT_eAlarmIdLowACVoltage:[1200,ALMFLT_eStarted][1300,ALMFLT_eStopped]|;;LT80|GT80|;True;1000;950",
+                "2;2;Interrupted;ChargerOverTemp|;2502;;ALMFLT_eFaultIdChargerOverTemp:[3000,ALMFLT_eStarted][3100,ALMFLT_eStopped]|;LT80|GT80|;True;0;0",
+                "3;;In Progress;;3503;;;;True;0;0",
             };
             Assert.Equal(expected, Cycles(cnn));
 
@@ -113,6 +116,41 @@ namespace Tests
             Assert.Equal("", eventLogDB.ParseBinBufferToCycleSummary(log));
             eventLogDB.InsertCycleSummaryIntoDB();
             Assert.Equal(expected, Cycles(cnn));
+        }
+
+        [Fact]
+        public void MetadataKeepsEveryInvalidValueAndPassesAnEmptyValuesElement() {
+            XmlTextReader fieldXml = new XmlTextReader(new StringReader("<DataField id=\"9\">\n <Invalid>\n  <Value>0xFFFF</Value>\n  <Value>0x8000</Value>\n </Invalid>\n</DataField>"));
+            fieldXml.MoveToContent();
+            DataField field = new DataField(fieldXml, new List<DataFormat>());
+            Assert.Equal("InvalidVal", field.IsValueInvalid(new byte[] { 0xFF, 0xFF }));
+            Assert.Equal("InvalidVal", field.IsValueInvalid(new byte[] { 0x80, 0x00 }));
+
+            XmlTextReader recordXml = new XmlTextReader(new StringReader("<DataRecord id=\"Empty\"><TypeID>42</TypeID><Values/></DataRecord>"));
+            recordXml.MoveToContent();
+            Task<DataRecordDef> record = Task.Run(() => new DataRecordDef(recordXml, new Dictionary<string, DataField>()));
+            Assert.True(record.Wait(5000), "the record definition never ended");
+            Assert.Equal(42, record.Result.GetID());
+        }
+
+        [Fact]
+        public void CircularBufferFilesStartAtTheSmallestNonEmptyFile() {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string[] contents = { "", "bbb", "ccccc", "dddd" };
+            string[] files = new string[contents.Length];
+            for (int i = 0; i < contents.Length; i++) {
+                files[i] = Path.Combine(folder, "buffer" + i + ".bin");
+                File.WriteAllText(files[i], contents[i]);
+            }
+            string oldDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try {
+                // Walking back from the smallest file, buffer1, the empty buffer0 is left out.
+                Assert.Equal(new[] { "bbb", "dddd", "ccccc" }, CircularBufferFiles.OrderCircularBufferFiles(files).Select(File.ReadAllText));
+            } finally {
+                Environment.CurrentDirectory = oldDirectory;
+            }
         }
 
         [Fact]

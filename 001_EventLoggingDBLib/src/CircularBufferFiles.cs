@@ -17,10 +17,9 @@ namespace EventLoggingDBLib
     {
       String[] circularBufferFiles = new string[files.Length];
       ArrayList orderedFiles         = new ArrayList();                    
-      // The first file sets the starting size even when it is empty, so an empty files[0] is never
-      // replaced by a non-empty one, since nothing is smaller than 0.
+      // An empty files[0] starts at the largest size, so the first non-empty file replaces it.
       FileInfo previewFile         = new FileInfo(files[0]);
-      long     sizeOfSmallestFile  = previewFile.Length;
+      long     sizeOfSmallestFile  = (previewFile.Length != 0) ? previewFile.Length : long.MaxValue;
       int      indexOfSmallestFile = 0;
       for (int i = 1; i < files.Length; i++)
       {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.IO;
@@ -73,13 +74,13 @@ namespace EventLoggingDBLib
         else if (pDataFieldNode.NodeType == XmlNodeType.Element && pDataFieldNode.Name == "UpperRange")
         {
           pDataFieldNode.Read();
-          max = Convert.ToDouble(pDataFieldNode.Value);
+          max = Convert.ToDouble(pDataFieldNode.Value, CultureInfo.InvariantCulture);
           pDataFieldNode.Read();
         }
         else if (pDataFieldNode.NodeType == XmlNodeType.Element && pDataFieldNode.Name == "LowerRange")
         {
           pDataFieldNode.Read();
-          min = Convert.ToDouble(pDataFieldNode.Value);
+          min = Convert.ToDouble(pDataFieldNode.Value, CultureInfo.InvariantCulture);
           pDataFieldNode.Read();
         }
         else if (pDataFieldNode.NodeType == XmlNodeType.Element && pDataFieldNode.Name == "BriefName")
@@ -116,8 +117,8 @@ namespace EventLoggingDBLib
           string upperRange = pDataFieldNode.Value;
 
           float temLowerRange = 0, temUpperRange = 0;
-          bool isLowerRangeParsed = float.TryParse(lowerRange, out temLowerRange);
-          bool isUpperRangeParsed = float.TryParse(upperRange, out temUpperRange);
+          bool isLowerRangeParsed = float.TryParse(lowerRange, NumberStyles.Float, CultureInfo.InvariantCulture, out temLowerRange);
+          bool isUpperRangeParsed = float.TryParse(upperRange, NumberStyles.Float, CultureInfo.InvariantCulture, out temUpperRange);
 
           // A RangeCheck is dropped without notice when either bound fails to parse as a float.
           if (isLowerRangeParsed && isUpperRangeParsed)
@@ -130,8 +131,7 @@ namespace EventLoggingDBLib
         }
         else if (pDataFieldNode.NodeType == XmlNodeType.Element && pDataFieldNode.Name == "Invalid")
         {
-          // The loop ends at the first </Value>, not at </Invalid>, so any Value elements after
-          // the first are never read.
+          // Every Value up to </Invalid> is stored.
           bool bInvalid = false;
           while (!bInvalid)
           {
@@ -142,12 +142,11 @@ namespace EventLoggingDBLib
               mInvalidHexValueVec.Add(pDataFieldNode.Value);
               pDataFieldNode.Read();
             }
-            if (pDataFieldNode.NodeType == XmlNodeType.EndElement && pDataFieldNode.Name == "Value")
+            if (pDataFieldNode.NodeType == XmlNodeType.EndElement && pDataFieldNode.Name == "Invalid")
             {
               bInvalid = true;
             }
           }
-          pDataFieldNode.Read();
         }
         else if (pDataFieldNode.NodeType == XmlNodeType.Element && pDataFieldNode.Name == "BitField")
         {

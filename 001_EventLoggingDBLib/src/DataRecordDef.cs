@@ -44,7 +44,8 @@ namespace EventLoggingDBLib
         }
         else if (pDataRecordNode.NodeType == XmlNodeType.Element && pDataRecordNode.Name == "Values")
         {
-          bool fieldLoop = false;
+          // A self-closing <Values/> has no end tag to wait for.
+          bool fieldLoop = pDataRecordNode.IsEmptyElement;
           while (!fieldLoop)
           {
             pDataRecordNode.Read();

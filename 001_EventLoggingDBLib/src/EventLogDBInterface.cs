@@ -88,12 +88,19 @@ namespace EventLoggingDBLib
                     try
                     {
                         // Parse messages from every worker are gathered into one string, which the
-                        // method returns instead of throwing.
-                        exceptionStr += (data[0] as EventLoggerParser).ConvertSMPBinaryToTimeValueGraphVector(subBuffer, false);
+                        // method returns instead of throwing. Workers append one at a time.
+                        string parseErrors = (data[0] as EventLoggerParser).ConvertSMPBinaryToTimeValueGraphVector(subBuffer, false);
+                        lock (eventParsers)
+                        {
+                            exceptionStr += parseErrors;
+                        }
                     }
                     catch (Exception e)
                     {
-                        exceptionStr += e.Message + Environment.NewLine;
+                        lock (eventParsers)
+                        {
+                            exceptionStr += e.Message + Environment.NewLine;
+                        }
                     }
                     (data[1] as ManualResetEvent).Set();
                 },
@@ -110,6 +117,7 @@ namespace EventLoggingDBLib
             foreach (var record in tpRecords)
             {
                 record.WaitOne();
+                record.Close();
             }
 
             ConvertSMPParsedTimeValueGraphVectorListToCycleSummaryList(mTimeValueGraphVectorList);
@@ -287,7 +295,7 @@ namespace EventLoggingDBLib
                     " SET LastAdded = 'True' " +
                     " WHERE ChargerId = " + chargerCId +
                     " AND ChargeCycleCount IN (" + ccCountStr.Substring(0, ccCountStr.Length - 1) + ")";
-                sqlReader = sqliteCommand.ExecuteReader();
+                sqliteCommand.ExecuteNonQuery();
             }
 
             foreach (int cycleCount in chargeCycleCountToRecords.Keys)
@@ -1113,8 +1121,9 @@ namespace EventLoggingDBLib
         }
         /// <summary>
         /// Parses the "[t,v][t,v]" form from GetNonNumericalCurve. An interval opens at a point
-        /// whose value contains valueToCount and closes at the next point whose value is not
-        /// exactly equal to it. For example, "[10,AcActive][40,None][50,]" for AcActive gives 30.
+        /// whose value contains valueToCount and closes at the next point whose value does not
+        /// contain it. For example, "[10,AcActive|][20,AcActive|T2HighActive|][40,None][50,]" for
+        /// AcActive gives 30.
         /// The trailing "[t,]" terminator closes an interval still open at the end.
         /// </summary>
         public static double GetElaspedTimeFromNonNumericalCurve(Hashtable cycleSummary, String curveColumn, string valueToCount)
@@ -1131,7 +1140,7 @@ namespace EventLoggingDBLib
                     if (inRequestStatus)
                     {
                         String[] valueTimes = point.Split(new char[] { ',' });
-                        if (valueTimes[1] != valueToCount)
+                        if (valueTimes[1].IndexOf(valueToCount) < 0)
                         {
                             deratedElaspedTime += Convert.ToDouble(valueTimes[0]) - requestStatusStartTime;
                             inRequestStatus = false;
