@@ -103,18 +103,25 @@ namespace NVDataImporter
             // With no resolver, external entities and DTDs named in the map are not fetched.
             reader.XmlResolver = null;
 
-            Boolean bRead = false;
-            while (bRead == false)
+            try
             {
-                // Read returns false at end of document, which ends the loop after the current
-                // node is still examined once.
-                bRead = !reader.Read();
-                // Only Model elements are parsed; everything else at this level is skipped.
-                if (reader.NodeType == XmlNodeType.Element && reader.Name == "Model")
+                Boolean bRead = false;
+                while (bRead == false)
                 {
-                    ParseXMLMapModel(ref reader);
-                }
+                    // Read returns false at end of document, which ends the loop after the current
+                    // node is still examined once.
+                    bRead = !reader.Read();
+                    // Only Model elements are parsed; everything else at this level is skipped.
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name == "Model")
+                    {
+                        ParseXMLMapModel(ref reader);
+                    }
 
+                }
+            }
+            finally
+            {
+                reader.Close();
             }
         }
         public void GetXMLInfo(ref string strVerSchemaPresXML,
@@ -145,14 +152,18 @@ namespace NVDataImporter
                 else if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "Data")
                 {
                     // If the Data element has no id attribute, Value is that of the element itself
-                    // and the NVSCFG test fails, so the block is skipped.
+                    // and the NVSCFG test fails, so the block is read for shared definitions.
                     xmlReader.MoveToAttribute("id");
                     String dataId = xmlReader.Value;
-                    // Only the NVSCFG data block supplies params; other Data blocks are stepped
-                    // over node by node.
+                    // Only the NVSCFG data block supplies params; other Data blocks hold the shared
+                    // formats, enums and records that params refer to by id.
                     if (dataId == "NVSCFG")
                     {
                         ParseXMLMapNVSCFGData(ref xmlReader);
+                    }
+                    else
+                    {
+                        ParseXMLMapCommonData(ref xmlReader);
                     }
                 }
             }
@@ -215,16 +226,24 @@ namespace NVDataImporter
             }
         }
         /// <summary>
-        /// Returns the first text node after the current position, trimmed; an element with no text
-        /// takes the next text found further on, and end of input gives an empty string.
+        /// Returns the element's text, trimmed; an empty element, or end of input, gives an empty
+        /// string.
         /// </summary>
         private String ParseXMLText(ref XmlTextReader xmlReader)
         {
+            if (xmlReader.IsEmptyElement == true)
+            {
+                return "";
+            }
             while (xmlReader.Read() == true)
             {
                 if (xmlReader.NodeType == XmlNodeType.Text)
                 {
                     return xmlReader.Value.Trim();
+                }
+                if (xmlReader.NodeType == XmlNodeType.EndElement)
+                {
+                    return "";
                 }
             }
             return "";

@@ -158,8 +158,8 @@ namespace NVDataImporter
             {
                 return paramInfo.id + " has no Data Size!!!";
             }
-            // Only the value has to fit; the two CRC bytes right after it are copied unchecked, so
-            // a value ending at the last byte makes Array.Copy throw.
+            // Only the value has to fit; CRC bytes cut off by the end of the buffer leave a short
+            // CRC, which GetCRC counts as bad.
             if (nFieldOffset + nFieldSize <= this.dataBuffer.GetLength(0))
             {
                 Byte[] tmpBuffer = new Byte[nFieldSize];
@@ -172,7 +172,7 @@ namespace NVDataImporter
                     // flag is set here.
                     Boolean bIsSingleByte = (tmpBuffer.GetLength(0) == 1 ? true : false);
 
-                    Int32 nCRCSize = 2;
+                    Int32 nCRCSize = Math.Min(2, this.dataBuffer.GetLength(0) - nFieldOffset - nFieldSize);
                     Byte[] tmpCrcBuffer = new Byte[nCRCSize];
                     Array.Clear(tmpCrcBuffer, 0, nCRCSize);
                     Array.Copy(dataBuffer, nFieldOffset + nFieldSize, tmpCrcBuffer, 0, nCRCSize);
