@@ -100,17 +100,19 @@ namespace Tests
 
         void Drop(params string[] paths) {
             Call(mainForm, "DataAnalysisMainForm_DragDrop", mainForm, new DragEventArgs(new DataObject(DataFormats.FileDrop, paths), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+            // While an import that the drop started runs, further drops are blocked.
+            Assert.Equal(Get<ToolStrip>(mainForm, "chargerMenuToolStrip").Enabled, mainForm.AllowDrop);
             PumpUntil(() => Get<ToolStrip>(mainForm, "chargerMenuToolStrip").Enabled && mainForm.AllowDrop);
         }
 
         // A charger folder: <serial>/datlog/datlog.bin beside <serial>/NVS/NvsRead.bin, whose
-        // lifetime amp-hours fail their CRC.
-        string ImportChargerFolder(string serialNum, byte[] log = null) {
+        // lifetime amp-hours fail their CRC unless another NvsRead.bin is given.
+        string ImportChargerFolder(string serialNum, byte[] log = null, byte[] nvsRead = null) {
             string charger = Path.Combine(folder, "usb", serialNum);
             Directory.CreateDirectory(Path.Combine(charger, "datlog"));
             Directory.CreateDirectory(Path.Combine(charger, "NVS"));
             File.WriteAllBytes(Path.Combine(charger, "datlog", "datlog.bin"), log ?? EventLogTests.ChargerLog());
-            File.WriteAllBytes(Path.Combine(charger, "NVS", "NvsRead.bin"), NvsDecodingTests.MakeNvsRead(4));
+            File.WriteAllBytes(Path.Combine(charger, "NVS", "NvsRead.bin"), nvsRead ?? NvsDecodingTests.MakeNvsRead(4));
             Drop(Path.Combine(folder, "usb"));
             return charger;
         }
@@ -158,6 +160,10 @@ namespace Tests
             }
             Call(mainForm, "RefreshChargerTable");
             Assert.Equal("SNFOLDER01;1.2.4.3;7;Yes;Yes;;321", Cells("SNFOLDER01"));
+
+            // A known charger's new NvsRead.bin replaces the stored one; its amp-hours now pass.
+            ImportChargerFolder("SNFOLDER01", null, NvsDecodingTests.MakeNvsRead(0));
+            Assert.Equal("SNFOLDER01;1.2.4.3;7;Yes;Yes;1234.5;321", Cells("SNFOLDER01"));
         }
 
         [Fact]
@@ -186,6 +192,8 @@ namespace Tests
         [Fact]
         public void ChargeCyclesShowStatusColoursAndAlarmDescriptionsAndBackReturns() {
             ImportChargerFolder("SNFOLDER03");
+            // A cycle stored without a begin time is listed all the same.
+            new System.Data.SQLite.SQLiteCommand("UPDATE ChargeCycleSummary SET ChargeBeginTime = NULL WHERE CycleId = 2", MainForm.cnn).ExecuteNonQuery();
             Call(mainForm, "displayChargeCycles", "SNFOLDER03");
             Assert.True(Get<SplitContainer>(mainForm, "splitContainer1").Panel1Collapsed);
             ChargerCycleControl cycles = Get<ChargerCycleControl>(mainForm, "chargerCycleControls");

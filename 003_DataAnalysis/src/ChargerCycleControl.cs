@@ -281,9 +281,11 @@ namespace DataAnalysis
                 tableRow[CIdColIdx] = result.GetValue(queryToDisplayColumnLookup[0]).ToString();
                 // The begin time is parsed with NumberStyles.Float so that a stored value like
                 // "1.5E9" becomes the whole number "1500000000". This row value is overwritten by
-                // the loop below, but the parse still throws on an empty or non-numeric value.
+                // the loop below; an empty or non-numeric value is left as it is.
                 tableRow[CycleBeginTimeColIdx] = result.GetValue(queryToDisplayColumnLookup[CycleBeginTimeColIdx]).ToString();
-                tableRow[CycleBeginTimeColIdx] = long.Parse(tableRow[CycleBeginTimeColIdx], System.Globalization.NumberStyles.Float).ToString();
+                long beginTime;
+                if (long.TryParse(tableRow[CycleBeginTimeColIdx], System.Globalization.NumberStyles.Float, null, out beginTime))
+                    tableRow[CycleBeginTimeColIdx] = beginTime.ToString();
 
                 // Process all other columns found in query
                 for (int queryCol = 0; queryCol < queryToDisplayColumnLookup.Count; queryCol++)
@@ -410,6 +412,7 @@ namespace DataAnalysis
 
                 ((DataTable)mChargerCycleSummaryListDataGridView.DataSource).Rows.Add(tableRow);
             }
+            result.Close();
 
             // Columns are fitted to their headers once all rows are in.
             mChargerCycleSummaryListDataGridView.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.ColumnHeader);

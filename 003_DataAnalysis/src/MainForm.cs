@@ -223,8 +223,9 @@ namespace DataAnalysis
                 }
 
 
-                // Index 0 is the fixed "Browse Folder" item and is never removed.
-                for (int i = 1; i < importChargerDropDownButton.DropDownItems.Count; i++) {
+                // Index 0 is the fixed "Browse Folder" item and is never removed. The walk runs
+                // backwards so a removal does not skip the item after it.
+                for (int i = importChargerDropDownButton.DropDownItems.Count - 1; i >= 1; i--) {
                     string driveName = importChargerDropDownButton.DropDownItems[i].Name;
                     if (!driveNameToText.Keys.Contains(driveName)) {
                         importChargerDropDownButton.DropDownItems.RemoveByKey(driveName);
@@ -781,7 +782,7 @@ namespace DataAnalysis
                             } else if (fileName == "NvsCobs.bin") {
                                 serialNumToNVSData[serialNumber] = File.ReadAllBytes(file.FullName);
                                 serialNumToIsCobs[serialNumber] = true;
-                            } else if (fileName == "NvsRead.bin" && !serialNumToNVSData.ContainsKey(serialNumber)) { // do not parse NVS READ file if there already exist NVSCOBS
+                            } else if (fileName == "NvsRead.bin" && !dataLogFiles.Any(f => f.Name == "NvsCobs.bin")) { // do not parse NVS READ file if there already exist NVSCOBS
                                 serialNumToNVSData[serialNumber] = File.ReadAllBytes(file.FullName);
                                 serialNumToIsCobs[serialNumber] = false;
                             }
@@ -933,6 +934,7 @@ namespace DataAnalysis
             // Rebuilds every row from the cached maps. Chargers without NVS data are not listed.
             DataTable chargerTable = (DataTable)ChargerSummaryDataGridView.DataSource;
             chargerTable.Clear();
+            RowCellIdxCRCFailed.Clear();
             SQLiteCommand nquery = new SQLiteCommand(cnn);
 
             foreach (string serialNum in serialNumToCId.Keys) {
@@ -1058,9 +1060,10 @@ namespace DataAnalysis
             refreshStack.Push("USBImport");
             
             Cursor.Current = Cursors.WaitCursor;
-            // The menu stays disabled until the worker completes, which prevents starting another
-            // import or a delete during the write.
+            // The menu and drops stay disabled until the worker completes, which prevents starting
+            // another import or a delete during the write.
             chargerMenuToolStrip.Enabled = false;
+            this.AllowDrop = false;
 
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler((s, arg) => {
@@ -1083,6 +1086,7 @@ namespace DataAnalysis
 
             bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler((s, arg) => {
                 chargerMenuToolStrip.Enabled = true;
+                this.AllowDrop = true;
                 progressForm.Visible = false;
 
                 // The order matters: the maps are reloaded first, then the new-charger set, then
@@ -1462,7 +1466,8 @@ namespace DataAnalysis
                 }
 
                 this.progressForm.Visible = false;
-                this.AllowDrop = true;
+                // An import started here allows drops again once it has finished.
+                this.AllowDrop = chargerMenuToolStrip.Enabled;
             }
         }
 

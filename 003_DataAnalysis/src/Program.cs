@@ -22,9 +22,11 @@ namespace DataAnalysis {
             if(programFiles == "") {
                 programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
             }
-            // A start path under Program Files counts as an installed copy; any other location is
-            // treated as portable.
-            if(Application.StartupPath.Contains(programFiles)) {
+            // A start path under either Program Files folder, in any letter case, counts as an
+            // installed copy; any other location is treated as portable.
+            string programFilesNative = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+            if(Application.StartupPath.IndexOf(programFiles, StringComparison.OrdinalIgnoreCase) >= 0 ||
+               Application.StartupPath.IndexOf(programFilesNative, StringComparison.OrdinalIgnoreCase) >= 0) {
                 dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 dataFolder = Path.Combine(dataFolder, "TorvaNo", "Simple IDAT");
             }
@@ -52,8 +54,14 @@ namespace DataAnalysis {
             } catch(Exception ex) {
                 string crashPath = dataFolder + @"\CrashReport.txt";
                 string message = DateTime.Now + Environment.NewLine + ex.Message + Environment.NewLine + ex.StackTrace + Environment.NewLine;
-                // Appends rather than overwrites, so earlier crash reports are kept.
-                File.AppendAllText(crashPath, message);
+                // Appends rather than overwrites, so earlier crash reports are kept. The start may
+                // fail before the data folder exists, and the message below is shown even when the
+                // report can't be written.
+                try {
+                    Directory.CreateDirectory(dataFolder);
+                    File.AppendAllText(crashPath, message);
+                } catch(Exception) {
+                }
 
                 string error = String.Format("Error in launching application - Error message is stored at location {0}\n{1}", crashPath, ex.Message);
                 MessageBox.Show(error, "Error Launching Application", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
