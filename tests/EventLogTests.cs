@@ -55,11 +55,11 @@ namespace Tests
         }
 
         // Two finished cycles and one in progress; about 70 KB, so it is parsed in chunks. The first
-        // cycle derates for AC from 1500 on, and for temperature as well from 1550 on.
+        // cycle derates for AC from 1500 to 1600, and for temperature as well from 1550.
         public static byte[] ChargerLog() {
             List<byte[]> records = new List<byte[]> { Periodic(1000, 0, 0) };
             for (uint t = 1001; t < 2500; t++) {
-                records.Add(Periodic(t, 1, (byte)(t < 1500 ? 0 : t < 1550 ? 1 : 5)));
+                records.Add(Periodic(t, 1, (byte)(t < 1500 || t >= 1600 ? 0 : t < 1550 ? 1 : 5)));
                 if (t == 1200 || t == 1300) records.Add(Record(2, t, (byte)(t == 1200 ? 1 : 0), (ushort)1));
             }
             records.Add(CycleSummary(2500, 1, 0));
@@ -105,7 +105,7 @@ namespace Tests
             eventLogDB.InsertCycleSummaryIntoDB();
 
             string[] expected = {
-                "1;1;Normal Finish;Algo Finish;1001;ALMFLT_eAlarmIdLowACVoltage:[1200,ALMFLT_eStarted][1300,ALMFLT_eStopped]|;;LT80|GT80|;True;1000;950",
+                "1;1;Normal Finish;Algo Finish;1001;ALMFLT_eAlarmIdLowACVoltage:[1200,ALMFLT_eStarted][1300,ALMFLT_eStopped]|;;LT80|GT80|;True;100;50",
                 "2;2;Interrupted;ChargerOverTemp|;2502;;ALMFLT_eFaultIdChargerOverTemp:[3000,ALMFLT_eStarted][3100,ALMFLT_eStopped]|;LT80|GT80|;True;0;0",
                 "3;;In Progress;;3503;;;;True;0;0",
             };

@@ -772,7 +772,9 @@ namespace EventLoggingDBLib
             {
                 time = (string)cycleRecords[i]["Time"];
                 string value = (string)cycleRecords[i][columnName];
-                if (value != null && value != "" && time != "")
+                // An empty value, such as a bit field with no bit set, is a change too, so a
+                // status that clears ends its interval there.
+                if (value != null && time != "")
                 {
                     // ensure the time is a number
                     Convert.ToDouble(time);
