@@ -17,14 +17,14 @@ namespace DataAnalysis {
 
             // User data folder will be common application data - '...:\programdata\torvano\simple idat' for computer installation (not portable)
             string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+            string programFilesNative = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
             // ProgramFilesX86 comes back empty on 32-bit Windows, so fall back to the plain
             // Program Files folder.
             if(programFiles == "") {
-                programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                programFiles = programFilesNative;
             }
             // A start path under either Program Files folder, in any letter case, counts as an
             // installed copy; any other location is treated as portable.
-            string programFilesNative = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
             if(Application.StartupPath.IndexOf(programFiles, StringComparison.OrdinalIgnoreCase) >= 0 ||
                Application.StartupPath.IndexOf(programFilesNative, StringComparison.OrdinalIgnoreCase) >= 0) {
                 dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
