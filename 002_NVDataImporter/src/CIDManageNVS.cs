@@ -203,15 +203,15 @@ namespace NVDataImporter
                 {
                     // Standalone Field definitions are skipped through their closing tag and not
                     // stored.
-                    Boolean bRead02 = false;
-                    while (bRead02 == false)
+                    Boolean bReadField = false;
+                    while (bReadField == false)
                     {
                         // This inner loop ignores the Read result, so a Field left unclosed at end
                         // of file never ends.
                         xmlReader.Read();
                         if (xmlReader.NodeType == XmlNodeType.EndElement && xmlReader.Name == "Field")
                         {
-                            bRead02 = true;
+                            bReadField = true;
                         }
                     }
                 }

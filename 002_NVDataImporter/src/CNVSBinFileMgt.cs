@@ -54,7 +54,7 @@ namespace NVDataImporter
                 foreach(String id in this.parseMgt.paramIdToNVSParamDict.Keys)
                 {
                     strParseResult = "";
-                    usCRC = (UInt16)0xffff;
+                    usCRC = 0xffff;
                     bGoodCRC = false;
                     // Every param appends a newline, so strError is never empty;
                     // IsNullOrWhiteSpace below tells real messages from blank lines.
@@ -133,7 +133,7 @@ namespace NVDataImporter
         public String GetField(CIDManageNVS.NewNVSParam_t paramInfo, ref String strValue,ref UInt16 usCRC,ref Boolean bGoodCRC)
         {
             bGoodCRC = false;
-            usCRC = (UInt16)0xffff;
+            usCRC = 0xffff;
 
             Int32 nFieldOffset = paramInfo.address;
 
@@ -167,7 +167,6 @@ namespace NVDataImporter
                 Array.Copy(this.dataBuffer, nFieldOffset, tmpBuffer, 0, nFieldSize);
                 if (ExtractData(paramInfo, tmpBuffer, ref strValue) == true)
                 {
-                    tmpBuffer.GetLength(0);
                     // One-byte values are checked with a different CRC input in GetCRC, so the
                     // flag is set here.
                     Boolean bIsSingleByte = (tmpBuffer.GetLength(0) == 1 ? true : false);
@@ -292,7 +291,7 @@ namespace NVDataImporter
             if (tmpCRCBuf.GetLength(0) == 2)
             {
                 // The stored CRC is little-endian: low byte first, e.g. bytes 34 12 give 0x1234.
-                UInt16 byte1 = (UInt16)(tmpCRCBuf[0]);
+                UInt16 byte1 = tmpCRCBuf[0];
                 UInt16 byte2 = (UInt16)(tmpCRCBuf[1] * 256);
                 UInt16 nCRCByte1 = (UInt16)(byte2 + byte1);
                 if (bIsSingleByte == true)
@@ -345,7 +344,7 @@ namespace NVDataImporter
                         if (field.format.type != null)
                         {
                             Byte[] tmpElmntBuffer = new Byte[field.format.size];
-                            System.Array.Copy(tmpRecBuffer, field.offset, tmpElmntBuffer, 0, tmpElmntBuffer.Count<Byte>());
+                            System.Array.Copy(tmpRecBuffer, field.offset, tmpElmntBuffer, 0, tmpElmntBuffer.Length);
                             ExtractDataFromFormat(field.format, tmpElmntBuffer, ref strFieldValue);
                         }
                         else
@@ -354,7 +353,7 @@ namespace NVDataImporter
                             {
                                 CIDManageNVS.NewNVSField_t recField = field.record.fieldList[nRecInd];
                                 Byte[] tmpSubBuffer = new Byte[recField.format.size];
-                                System.Array.Copy(tmpRecBuffer, field.offset + recField.offset, tmpSubBuffer, 0, tmpSubBuffer.Count<Byte>());
+                                System.Array.Copy(tmpRecBuffer, field.offset + recField.offset, tmpSubBuffer, 0, tmpSubBuffer.Length);
                                 String strSubValue = "";
                                 ExtractDataFromFormat(recField.format, tmpSubBuffer, ref strSubValue);
                                 strFieldValue += strSubValue + ",";
@@ -382,13 +381,13 @@ namespace NVDataImporter
                         // negative signed value would index below zero and throw.
                         if (info.enumList.Count > tmpVal)
                         {
-                            if (info.enumList[Convert.ToInt32(tmpVal)].stringRep != null)
+                            if (info.enumList[tmpVal].stringRep != null)
                             {
-                                strRetValue += info.enumList[Convert.ToInt32(tmpVal)].stringRep;
+                                strRetValue += info.enumList[tmpVal].stringRep;
                             }
                             else
                             {
-                                strRetValue += info.enumList[Convert.ToInt32(tmpVal)].name;
+                                strRetValue += info.enumList[tmpVal].name;
                             }
                         }
                         else
@@ -422,7 +421,7 @@ namespace NVDataImporter
                 case "integer":
                     Int64 _lValue = 0;
                     // Integer sizes other than 1, 2 or 4 leave strRetValue unchanged.
-                    if (ConvertToInt(tmpBuf, tmpBuf.Count<Byte>(), formatInfo.signed, ref _lValue) == true)
+                    if (ConvertToInt(tmpBuf, tmpBuf.Length, formatInfo.signed, ref _lValue) == true)
                     {
                         strRetValue = _lValue.ToString();
                         bRetValue = true;
@@ -437,7 +436,7 @@ namespace NVDataImporter
                     break;
                 case "Q":
                     Double _dValue = 0;
-                    if (ConvertToDouble(tmpBuf, tmpBuf.Count<Byte>(), formatInfo.precision, formatInfo.signed,ref _dValue ) == true)
+                    if (ConvertToDouble(tmpBuf, tmpBuf.Length, formatInfo.precision, formatInfo.signed,ref _dValue ) == true)
                     {
                         strRetValue = _dValue.ToString();
                         bRetValue = true;
@@ -464,14 +463,14 @@ namespace NVDataImporter
                 if (bIsSigned == true)
                 {
                     SByte chTmp = (SByte)tmpBuf[0];
-                    ivalue = (Int32)chTmp;
-                    dRetValue = ((Double)ivalue / dDen);
+                    ivalue = chTmp;
+                    dRetValue = ivalue / dDen;
                     bRetValue = true;
                 }
                 else
                 {
-                    ivalue = (Byte)tmpBuf[0];
-                    dRetValue = ((Double)ivalue / dDen);
+                    ivalue = tmpBuf[0];
+                    dRetValue = ivalue / dDen;
                     bRetValue = true;
                 }
             }
@@ -480,13 +479,13 @@ namespace NVDataImporter
                 if (bIsSigned == true)
                 {
                     ivalue = BitConverter.ToInt16(tmpBuf, 0);
-                    dRetValue = ((Double)ivalue / dDen);
+                    dRetValue = ivalue / dDen;
                     bRetValue = true;
                 }
                 else
                 {
                     ivalue = BitConverter.ToUInt16(tmpBuf, 0);
-                    dRetValue = ((Double)ivalue / dDen);
+                    dRetValue = ivalue / dDen;
                     bRetValue = true;
                 }
             }
@@ -495,13 +494,13 @@ namespace NVDataImporter
                 if (bIsSigned == true)
                 {
                     ivalue = BitConverter.ToInt32(tmpBuf, 0);
-                    dRetValue = ((Double)ivalue / dDen);
+                    dRetValue = ivalue / dDen;
                     bRetValue = true;
                 }
                 else
                 {
                     ivalue = BitConverter.ToUInt32(tmpBuf, 0);
-                    dRetValue = ((Double)ivalue / dDen);
+                    dRetValue = ivalue / dDen;
                     bRetValue = true;
                 }
             }
@@ -521,12 +520,12 @@ namespace NVDataImporter
                 {
                     SByte chTmp = (SByte)tmpBuf[0];//value if sensor id would be negative for single byte but intuitively it shouldn't be signed
 
-                    lRetValue = (Int32)chTmp;
+                    lRetValue = chTmp;
                     bRetValue = true;
                 }
                 else
                 {
-                    lRetValue = (Byte)tmpBuf[0];
+                    lRetValue = tmpBuf[0];
                     bRetValue = true;
                 }
             }
