@@ -486,8 +486,7 @@ namespace EventLoggingDBLib
             int index = 0;
             foreach (double val in inputArray)
             {
-                double d = (double)val;
-                byte[] bytes = BitConverter.GetBytes(d);
+                byte[] bytes = BitConverter.GetBytes(val);
                 Array.Copy(bytes, 0, convertedBytes, index, 8);
                 index += 8;
             }
@@ -625,10 +624,10 @@ namespace EventLoggingDBLib
                 if (value != null && value != "" && time != "")
                 {
                     double timeValue = Convert.ToDouble(time);
-                    double timeRate = Convert.ToDouble(value);
+                    double curveValue = Convert.ToDouble(value);
                     List<double> point = new List<double>();
                     point.Add(timeValue);
-                    point.Add(timeRate);
+                    point.Add(curveValue);
                     points.Add(point);
                 }
             }
