@@ -145,17 +145,17 @@ namespace Tests
             // Only the newest cycle, which is still in progress and has no faults or alarms.
             TextBox cycleLimit = Get<TextBox>(mainForm, "cycleLimitTextBox");
             cycleLimit.Text = "1";
-            Call(mainForm, "textBox1_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
+            Call(mainForm, "cycleLimitTextBox_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
             Assert.Equal("SNFOLDER01;1.2.4.3;7;No;No;;321", Cells("SNFOLDER01"));
             cycleLimit.Text = "all";
-            Call(mainForm, "textBox1_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
+            Call(mainForm, "cycleLimitTextBox_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
             Assert.Equal(-1, MainForm.limit);
             Assert.Equal("SNFOLDER01;1.2.4.3;7;Yes;Yes;;321", Cells("SNFOLDER01"));
 
             // A rejected entry leaves the limit as it was, also for the next refresh.
             foreach (string rejected in new[] { "abc", "-5" }) {
                 cycleLimit.Text = rejected;
-                Call(mainForm, "textBox1_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
+                Call(mainForm, "cycleLimitTextBox_KeyDown", cycleLimit, new KeyEventArgs(Keys.Return));
                 Assert.Equal(-1, MainForm.limit);
             }
             Call(mainForm, "RefreshChargerTable");

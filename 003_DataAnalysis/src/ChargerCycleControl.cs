@@ -181,7 +181,7 @@ namespace DataAnalysis
             string[] splitName = colName.Split(' ');
             string longestSubStr = "";
             if (splitName.Length > 0)
-                longestSubStr = splitName.First<string>();
+                longestSubStr = splitName.First();
 
             foreach (string str in splitName)
             {
@@ -270,7 +270,7 @@ namespace DataAnalysis
             // Process every charge cycle
             // I tried a bit to see if we may be able to return this data with better SQLite code,
             // but I bailed... This is much easier.
-            while ((result.Read()))
+            while (result.Read())
             {
                 // Query columns and table columns are indexed alike because
                 // queryToDisplayColumnLookup holds i only for columns that were added. If a field

@@ -125,7 +125,7 @@ namespace DataAnalysis
                 binFileParsingButton.Visible = false;
                 binSeparator.Visible = false;
 
-                nvsFileParingButton.Visible = false;
+                nvsFileParsingButton.Visible = false;
                 nvsSeparator.Visible = false;
             }
 
@@ -524,13 +524,13 @@ namespace DataAnalysis
                                     string prevTime = prevSplitData.Split(',')[0];
                                     string prevKey = prevSplitData.Split(',')[1];
                                     if (chargingBeginTime > Convert.ToDouble(prevTime)) {
-                                        Tuple<double, string> timeKeyPair = new Tuple<double, string>(chargingBeginTime, prevKey);
-                                        returnedGraph.Add(timeKeyPair);
+                                        Tuple<double, string> prevTimeKeyPair = new Tuple<double, string>(chargingBeginTime, prevKey);
+                                        returnedGraph.Add(prevTimeKeyPair);
                                     }
                                 }
 
-                                Tuple<double, string> timeKeyPair2 = new Tuple<double, string>(Convert.ToDouble(time), key);
-                                returnedGraph.Add(timeKeyPair2);
+                                Tuple<double, string> timeKeyPair = new Tuple<double, string>(Convert.ToDouble(time), key);
+                                returnedGraph.Add(timeKeyPair);
                             }
                             // Every point, including skipped ones, becomes the previous point for
                             // the next comparison.
@@ -631,8 +631,8 @@ namespace DataAnalysis
                 List<int> offsetList = tokenIndexSortedTokenNameDict.Keys.ToList();
                 for (int i = 0; i < offsetList.Count; ++i) {
                     int offset = offsetList[i];
-                    string fileName2 = tokenIndexSortedTokenNameDict[offset];
-                    int tokenSize = FileNameToCANTokens[fileName2].Length;
+                    string tokenFileName = tokenIndexSortedTokenNameDict[offset];
+                    int tokenSize = FileNameToCANTokens[tokenFileName].Length;
                     int bufferLen;
                     // The content runs from just after this marker to the start of the next one.
                     // For example, with markers at offsets 10 and 100 and a marker size of 9, the
@@ -649,10 +649,10 @@ namespace DataAnalysis
                     // A repeated name gets "1" appended, so a second datlog.bin becomes
                     // datlog.bin1. Its extension is then ".bin1", and the ".bin" filter below
                     // leaves it out.
-                    while (fileNameToBinLogContent.ContainsKey(fileName2)) {
-                        fileName2 += "1";
+                    while (fileNameToBinLogContent.ContainsKey(tokenFileName)) {
+                        tokenFileName += "1";
                     }
-                    fileNameToBinLogContent[fileName2] = binLogContent;
+                    fileNameToBinLogContent[tokenFileName] = binLogContent;
                 }
 
                 string serialNumber = "";
@@ -674,17 +674,17 @@ namespace DataAnalysis
                     continue;
                 }
 
-                SortedDictionary<string, byte[]> fileNameToBinLogContent2 = new SortedDictionary<string, byte[]>();
+                SortedDictionary<string, byte[]> sortedFileNameToBinLogContent = new SortedDictionary<string, byte[]>();
                 foreach (string key in fileNameToBinLogContent.Keys) {
                     if (key == "NvsCobs.bin") {
                         // The NVS data from a CAN capture is always COBS encoded.
                         serialNumToNVSData[serialNumber] = fileNameToBinLogContent[key];
                         serialNumToIsCobs[serialNumber] = true;
                     } else if (Path.GetExtension(key) == ".bin") {
-                        fileNameToBinLogContent2[key] = fileNameToBinLogContent[key];
+                        sortedFileNameToBinLogContent[key] = fileNameToBinLogContent[key];
                     }
                 }
-                serialNumToSortedBins[serialNumber] = fileNameToBinLogContent2;
+                serialNumToSortedBins[serialNumber] = sortedFileNameToBinLogContent;
             }
 
             if (errorMessage.Length > 0) {
@@ -962,9 +962,9 @@ namespace DataAnalysis
                             columnValues[i] = valueToDisplay;
                             break;
                         case "AlgoID":
-                            Tuple<CIDManageNVS.NewNVSParam_t, string, bool> valueToCrc3 = curFieldIdToParamValueDisplayed["DEFAULTALGOVER"];
-                            if (valueToCrc3 != null && valueToCrc3.Item3) {
-                                string[] split = valueToCrc3.Item2.Split(',');
+                            Tuple<CIDManageNVS.NewNVSParam_t, string, bool> algoValueToCrc = curFieldIdToParamValueDisplayed["DEFAULTALGOVER"];
+                            if (algoValueToCrc != null && algoValueToCrc.Item3) {
+                                string[] split = algoValueToCrc.Item2.Split(',');
                                 valueToDisplay = split[0];
                             }
                             columnValues[i] = valueToDisplay;
@@ -994,8 +994,8 @@ namespace DataAnalysis
                             }
                             break;
                         case "CUMCHARGERAHRETURNED":
-                            Tuple <CIDManageNVS.NewNVSParam_t, string, bool> valueToCrc2 = curFieldIdToParamValueDisplayed["CUMCHARGERAHRETURNED"];
-                            if (valueToCrc2 != null && valueToCrc2.Item3) {
+                            Tuple <CIDManageNVS.NewNVSParam_t, string, bool> ampHrValueToCrc = curFieldIdToParamValueDisplayed["CUMCHARGERAHRETURNED"];
+                            if (ampHrValueToCrc != null && ampHrValueToCrc.Item3) {
                                 float fvalue = 0.0f;
                                 if (float.TryParse(curFieldIdToParamValueDisplayed["CUMCHARGERAHRETURNED"].Item2, out fvalue)) {
                                     valueToDisplay = fvalue.ToString("0.#");
@@ -1004,8 +1004,8 @@ namespace DataAnalysis
                             columnValues[i] = valueToDisplay;
                             break;
                         case "CUMCHARGECYCLECOUNT":
-                            Tuple<CIDManageNVS.NewNVSParam_t, string, bool> valueTOCrc = curFieldIdToParamValueDisplayed["CUMCHARGECYCLECOUNT"];
-                            if (valueTOCrc != null && valueTOCrc.Item3) {
+                            Tuple<CIDManageNVS.NewNVSParam_t, string, bool> cycleCountValueToCrc = curFieldIdToParamValueDisplayed["CUMCHARGECYCLECOUNT"];
+                            if (cycleCountValueToCrc != null && cycleCountValueToCrc.Item3) {
                                 float fvalue = 0.0f;
                                 if (float.TryParse(curFieldIdToParamValueDisplayed["CUMCHARGECYCLECOUNT"].Item2, out fvalue)) {
                                     valueToDisplay = fvalue.ToString("0");
@@ -1562,7 +1562,7 @@ namespace DataAnalysis
             ChangeChargerSummaryRowColor();
         }
 
-        private void textBox1_KeyDown(object sender, KeyEventArgs e) {
+        private void cycleLimitTextBox_KeyDown(object sender, KeyEventArgs e) {
             if (e.KeyCode == Keys.Return) {
                 int oldLimit = MainForm.limit;
                 // "all" sets no limit. Negative numbers are rejected.
@@ -1652,7 +1652,7 @@ namespace DataAnalysis
         private System.Windows.Forms.ToolStripSeparator firstSeparator;
         private System.Windows.Forms.ToolStripButton binFileParsingButton;
         private System.Windows.Forms.ToolStripSeparator binSeparator;
-        private System.Windows.Forms.ToolStripButton nvsFileParingButton;
+        private System.Windows.Forms.ToolStripButton nvsFileParsingButton;
         private System.Windows.Forms.ToolStripDropDownButton importChargerDropDownButton;
         private System.Windows.Forms.ToolStripMenuItem browseFolderMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
@@ -1724,7 +1724,7 @@ namespace DataAnalysis
             this.importCANSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.binFileParsingButton = new System.Windows.Forms.ToolStripButton();
             this.binSeparator = new System.Windows.Forms.ToolStripSeparator();
-            this.nvsFileParingButton = new System.Windows.Forms.ToolStripButton();
+            this.nvsFileParsingButton = new System.Windows.Forms.ToolStripButton();
             this.nvsSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.ExportTableButton = new System.Windows.Forms.ToolStripButton();
             this.exportSeparator = new System.Windows.Forms.ToolStripSeparator();
@@ -1917,7 +1917,7 @@ namespace DataAnalysis
             this.cycleLimitTextBox.TabIndex = 1;
             this.cycleLimitTextBox.Text = "50";
             this.toolTip.SetToolTip(this.cycleLimitTextBox, "Type \"all\" to display everything");
-            this.cycleLimitTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.textBox1_KeyDown);
+            this.cycleLimitTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.cycleLimitTextBox_KeyDown);
             // 
             // label1
             // 
@@ -1950,7 +1950,7 @@ namespace DataAnalysis
             this.importCANSeparator,
             this.binFileParsingButton,
             this.binSeparator,
-            this.nvsFileParingButton,
+            this.nvsFileParsingButton,
             this.nvsSeparator,
             this.ExportTableButton,
             this.exportSeparator,
@@ -2034,15 +2034,15 @@ namespace DataAnalysis
             this.binSeparator.Name = "binSeparator";
             this.binSeparator.Size = new System.Drawing.Size(6, 26);
             // 
-            // nvsFileParingButton
+            // nvsFileParsingButton
             // 
-            this.nvsFileParingButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.nvsFileParingButton.Font = new System.Drawing.Font("Segoe UI", 10F);
-            this.nvsFileParingButton.Name = "nvsFileParingButton";
-            this.nvsFileParingButton.Size = new System.Drawing.Size(112, 23);
-            this.nvsFileParingButton.Text = "NVS File Parsing";
-            this.nvsFileParingButton.ToolTipText = "Parse NVS File";
-            this.nvsFileParingButton.Click += new System.EventHandler(this.nvsFileParsingToolStripMenuItem_Click);
+            this.nvsFileParsingButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.nvsFileParsingButton.Font = new System.Drawing.Font("Segoe UI", 10F);
+            this.nvsFileParsingButton.Name = "nvsFileParsingButton";
+            this.nvsFileParsingButton.Size = new System.Drawing.Size(112, 23);
+            this.nvsFileParsingButton.Text = "NVS File Parsing";
+            this.nvsFileParsingButton.ToolTipText = "Parse NVS File";
+            this.nvsFileParsingButton.Click += new System.EventHandler(this.nvsFileParsingToolStripMenuItem_Click);
             // 
             // nvsSeparator
             // 
