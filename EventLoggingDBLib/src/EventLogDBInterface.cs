@@ -85,22 +85,21 @@ namespace EventLoggingDBLib
                 ThreadPool.QueueUserWorkItem(obj =>
                 {
                     object[] data = obj as object[];
+                    string parseErrors;
                     try
                     {
                         // Parse messages from every worker are gathered into one string, which the
-                        // method returns instead of throwing. Workers append one at a time.
-                        string parseErrors = (data[0] as EventLoggerParser).ConvertSMPBinaryToTimeValueGraphVector(subBuffer, false);
-                        lock (eventParsers)
-                        {
-                            exceptionStr += parseErrors;
-                        }
+                        // method returns instead of throwing.
+                        parseErrors = (data[0] as EventLoggerParser).ConvertSMPBinaryToTimeValueGraphVector(subBuffer, false);
                     }
                     catch (Exception e)
                     {
-                        lock (eventParsers)
-                        {
-                            exceptionStr += e.Message + Environment.NewLine;
-                        }
+                        parseErrors = e.Message + Environment.NewLine;
+                    }
+                    // Workers append one at a time.
+                    lock (eventParsers)
+                    {
+                        exceptionStr += parseErrors;
                     }
                     (data[1] as ManualResetEvent).Set();
                 },
