@@ -279,13 +279,8 @@ namespace DataAnalysis
                 string[] tableRow = new string[queryToDisplayColumnLookup.Count];
 
                 tableRow[CIdColIdx] = result.GetValue(queryToDisplayColumnLookup[0]).ToString();
-                // The begin time is parsed with NumberStyles.Float so that a stored value like
-                // "1.5E9" becomes the whole number "1500000000". This row value is overwritten by
-                // the loop below; an empty or non-numeric value is left as it is.
+                // The loop below writes this column again, like every other one.
                 tableRow[CycleBeginTimeColIdx] = result.GetValue(queryToDisplayColumnLookup[CycleBeginTimeColIdx]).ToString();
-                long beginTime;
-                if (long.TryParse(tableRow[CycleBeginTimeColIdx], System.Globalization.NumberStyles.Float, null, out beginTime))
-                    tableRow[CycleBeginTimeColIdx] = beginTime.ToString();
 
                 // Process all other columns found in query
                 for (int queryCol = 0; queryCol < queryToDisplayColumnLookup.Count; queryCol++)
