@@ -222,11 +222,15 @@ namespace Tests
                 "SNFOLDER04,1.2.4.3,7,Yes,Yes,,321",
             }, File.ReadAllLines(fileToAnswer));
 
+            // The charger deleted is not the table's last row; the other one stays listed and stored.
+            ImportChargerFolder("SNFOLDER07");
+            Assert.Equal(ChargerGrid.Rows.Count - 1, ChargerRow("SNFOLDER07").Index);
             ChargerRow("SNFOLDER04").Selected = true;
             Get<ToolStripButton>(mainForm, "DeleteChargerButton").PerformClick();
             Assert.Null(ChargerRow("SNFOLDER04"));
-            Assert.Equal(0L, new System.Data.SQLite.SQLiteCommand("SELECT COUNT(*) FROM Charger", MainForm.cnn).ExecuteScalar());
-            Assert.Equal(0L, new System.Data.SQLite.SQLiteCommand("SELECT COUNT(*) FROM ChargeCycleSummary", MainForm.cnn).ExecuteScalar());
+            Assert.NotNull(ChargerRow("SNFOLDER07"));
+            Assert.Equal("SNFOLDER07", new System.Data.SQLite.SQLiteCommand("SELECT group_concat(SerialNum) FROM Charger", MainForm.cnn).ExecuteScalar());
+            Assert.Equal(3L, new System.Data.SQLite.SQLiteCommand("SELECT COUNT(*) FROM ChargeCycleSummary", MainForm.cnn).ExecuteScalar());
         }
 
         [Fact]

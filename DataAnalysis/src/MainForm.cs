@@ -1301,7 +1301,7 @@ namespace DataAnalysis
                         }
                     }
                     foreach (DataGridViewRow row in rows) {
-                        ChargerSummaryDataGridView.Rows.Remove(row);
+                        ((DataRowView)row.DataBoundItem).Row.Delete();
                     }
                     // Clears the cycle view's serial number if that charger was deleted, so
                     // reopening it reloads.
